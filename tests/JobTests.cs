@@ -21,14 +21,14 @@ namespace DigitalClock.Tests
         [Fact]
         public void LocalClockShowsTheDateAndTheTickingTime()
         {
-            string dom = site.Dom("Default.aspx");
-            DateTime now = DateTime.Now;
+            DateTime now = DateTime.Now, browser = Site.BrowserNow;
+            string dom = site.Dom("Default.aspx", 10);
             CultureInfo english = new CultureInfo("en-US");
             Assert.Equal(now.ToString("MMMM", english) + "&nbsp;" + now.Year, Site.Text(dom, @"aeClockMM\d+"));
             Assert.Equal(now.Day.ToString(), Site.Text(dom, @"aeClockDD\d+"));
             Assert.Equal(now.ToString("dddd", english), Site.Text(dom, @"aeClockDN\d+"));
-            Site.AssertClock(now, Site.Text(dom, @"javaclock\d+"));
-            Assert.Matches(@"^\d\d:\d\d:\d\d$", Site.Text(dom, @"javaclock\d+"));
+            TimeSpan shown = DateTime.ParseExact(Site.Text(dom, @"javaclock\d+"), "HH:mm:ss", CultureInfo.InvariantCulture).TimeOfDay;
+            Assert.InRange(((shown - browser.TimeOfDay).TotalSeconds + 86400) % 86400, 8, 14);
         }
 
         [Fact]

@@ -60,11 +60,18 @@ namespace DigitalClock.Tests
             }
         }
 
-        /// <summary>The page's DOM after its scripts ran, from headless Chromium.</summary>
-        public string Dom(string path)
+        /// <summary>The time where the browser is: three hours behind UTC, so that offsets from UTC show.</summary>
+        public static DateTime BrowserNow
+        {
+            get { return DateTime.UtcNow.AddHours(-3); }
+        }
+
+        /// <summary>The page's DOM after its scripts ran for that many seconds, from headless Chromium.</summary>
+        public string Dom(string path, int seconds = 2)
         {
             string profile = Path.Combine(Dir, "chromium-" + Guid.NewGuid().ToString("N"));
-            ProcessStartInfo start = new ProcessStartInfo("chromium", "--headless --no-sandbox --disable-gpu --disable-quic --no-first-run --disable-background-networking --disable-component-update --disable-sync --user-data-dir=" + profile + " --virtual-time-budget=2000 --dump-dom \"" + url + path + "\"");
+            ProcessStartInfo start = new ProcessStartInfo("chromium", "--headless --no-sandbox --disable-gpu --disable-quic --no-first-run --disable-background-networking --disable-component-update --disable-sync --user-data-dir=" + profile + " --virtual-time-budget=" + seconds * 1000 + " --dump-dom \"" + url + path + "\"");
+            start.Environment["TZ"] = "Etc/GMT+3";
             start.RedirectStandardOutput = true;
             start.RedirectStandardError = true;
             using (Process chromium = Process.Start(start))
