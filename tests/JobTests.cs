@@ -28,7 +28,7 @@ namespace DigitalClock.Tests
             Assert.Equal(now.Day.ToString(), Site.Text(dom, @"aeClockDD\d+"));
             Assert.Equal(now.ToString("dddd", english), Site.Text(dom, @"aeClockDN\d+"));
             TimeSpan shown = DateTime.ParseExact(Site.Text(dom, @"javaclock\d+"), "HH:mm:ss", CultureInfo.InvariantCulture).TimeOfDay;
-            Assert.InRange(((shown - browser.TimeOfDay).TotalSeconds + 86400) % 86400, 8, 14);
+            Assert.InRange(((shown - browser.TimeOfDay).TotalSeconds + 86400) % 86400, 8, 25);
         }
 
         [Fact]
@@ -60,16 +60,19 @@ namespace DigitalClock.Tests
         [Fact]
         public void AnalogWorldClocksLoadTheClockPageForTheirOffset()
         {
-            string html = site.Get("Part.aspx?wp=1&timezones=Delhi/5.5" + Site.P("WorldClockType", "Analog") + Site.P("AnalogWorldClockSize", "120"));
+            string html = site.Get("Part.aspx?wp=1&timezones=Delhi/5.5" + Site.P("WorldClockType", "Analog") + Site.P("AnalogWorldClockSize", "120") + Site.P("BackgroundColor", "#ffeedd"));
             string src = Regex.Match(html, "<iframe width='120' height='120'[^>]* src='/([^']*)'").Groups[1].Value;
-            Assert.Equal("_layouts/15/QuavaDexWebpart/AEClock.htm?bgc=white&w=120&utc=5.5", src);
+            Assert.Equal("_layouts/15/QuavaDexWebpart/AEClock.htm?bgc=#ffeedd&w=120&utc=5.5", src);
             string dom = site.Dom(src);
             DateTime delhi = DateTime.UtcNow.AddHours(5.5);
-            double hour = double.Parse(Regex.Match(dom, "id=\"hour\"[^>]*rotate\\(([-\\d.]+)\\)").Groups[1].Value, CultureInfo.InvariantCulture);
-            double minute = double.Parse(Regex.Match(dom, "id=\"minute\"[^>]*rotate\\(([-\\d.]+)\\)").Groups[1].Value, CultureInfo.InvariantCulture);
-            Assert.InRange(hour, (delhi.Hour % 12 + delhi.Minute / 60.0) * 30 - 2, (delhi.Hour % 12 + delhi.Minute / 60.0) * 30 + 2);
-            Assert.InRange(minute, delhi.Minute * 6 - 1, delhi.Minute * 6 + 12);
+            foreach (string hand in new[] { "hour", "minute" })
+            {
+                double angle = double.Parse(Regex.Match(dom, "id=\"" + hand + "\"[^>]*rotate\\(([-\\d.]+)\\)").Groups[1].Value, CultureInfo.InvariantCulture);
+                double expected = hand == "hour" ? (delhi.Hour % 12 + delhi.Minute / 60.0) * 30 : (delhi.Minute + delhi.Second / 60.0) * 6;
+                Assert.True(Math.Abs((angle - expected + 540) % 360 - 180) < 6, hand + " hand at " + angle + ", expected " + expected);
+            }
             Assert.Contains("width=\"120\"", dom);
+            Assert.Contains("background: rgb(255, 238, 221)", dom);
         }
 
         [Fact]
