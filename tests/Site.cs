@@ -70,7 +70,7 @@ namespace DigitalClock.Tests
         public string Dom(string path, int seconds = 2)
         {
             string profile = Path.Combine(Dir, "chromium-" + Guid.NewGuid().ToString("N"));
-            ProcessStartInfo start = new ProcessStartInfo("chromium", "--headless --no-sandbox --disable-gpu --disable-quic --no-first-run --disable-background-networking --disable-component-update --disable-sync --user-data-dir=" + profile + " --virtual-time-budget=" + seconds * 1000 + " --dump-dom \"" + url + path + "\"");
+            ProcessStartInfo start = new ProcessStartInfo("chromium", "--headless --no-sandbox --disable-gpu --disable-quic --no-first-run --disable-background-networking --disable-component-update --disable-sync --host-resolver-rules=\"MAP * ~NOTFOUND, EXCLUDE 127.0.0.1\" --user-data-dir=" + profile + " --virtual-time-budget=" + seconds * 1000 + " --dump-dom \"" + url + path + "\"");
             start.Environment["TZ"] = "Etc/GMT+3";
             start.RedirectStandardOutput = true;
             start.RedirectStandardError = true;
