@@ -556,14 +556,14 @@ namespace DigitalClockWebpart
                 timeZonesFromQuery = true;
             }
 
-            // A connected provider value overrides both the property and the query string. Because
-            // it does not come from the query, it is not encoded later.
+            // A connected provider value overrides both the property and the query string. Like a
+            // query value, it is user input, so it is encoded later.
             try
             {
                 if (!String.IsNullOrEmpty(myField))
                 {
                     timeZones = myField;
-                    timeZonesFromQuery = false;
+                    timeZonesFromQuery = true;
 
                     if (isTrace)
                     {

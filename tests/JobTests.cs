@@ -85,13 +85,13 @@ namespace DigitalClock.Tests
         public void ConnectedProviderReplacesTheLocations()
         {
             string page = site.Get("Default.aspx?wp=1");
-            Dictionary<string, string> form = new Dictionary<string, string> { { "filter", "Rome/1;Sydney/10" } };
+            Dictionary<string, string> form = new Dictionary<string, string> { { "filter", "<b>Rome/1;Sydney/10" } };
             foreach (Match hidden in Regex.Matches(page, "name=\"(__\\w+)\" id=\"\\w+\" value=\"([^\"]*)\""))
             {
                 form[hidden.Groups[1].Value] = hidden.Groups[2].Value;
             }
             string html = site.Get("Default.aspx?wp=1", "en-US", new FormUrlEncodedContent(form));
-            Assert.Matches("cellcity [^>]*>Rome<.*cellcity [^>]*>Sydney<", html);
+            Assert.Matches("cellcity [^>]*>&lt;b&gt;Rome<.*cellcity [^>]*>Sydney<", html);
             Assert.Matches("timeString\\(1,.*timeString\\(10,", html);
             Assert.DoesNotContain(">London<", html);
             Assert.Contains(">London<", page);
