@@ -1521,7 +1521,7 @@ namespace DigitalClockWebpart
             output += "<script language=\"javascript\">\n" +
 
                 "var localDate=new Date();\n" +
-                "var serverDate=new Date('" + dt1.ToString() + "');\n" +
+                "var serverDate=new Date('" + dt1.ToString(CultureInfo.InvariantCulture) + "');\n" +
                 "var serverDiff = (serverDate.getTime() - localDate.getTime())/1000;\n" +
 
 

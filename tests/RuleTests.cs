@@ -57,6 +57,7 @@ namespace DigitalClock.Tests
             string html = site.Get("Part.aspx?AEtrace=1" + Site.P("Options", "servertimeoffset=60|servertime=1"));
             Assert.Contains("<li>Server Time Test=", html);
             Assert.Contains("now.setSeconds(now.getSeconds() + serverDiff);", html);
+            Site.AssertClock(DateTime.Now, Site.Text(site.Dom("Part.aspx?" + Site.P("Options", "servertime=1"), 2, "de-DE"), @"javaclock\d+"));
         }
 
         [Fact]

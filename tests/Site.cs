@@ -66,11 +66,11 @@ namespace DigitalClock.Tests
             get { return DateTime.UtcNow.AddHours(-3); }
         }
 
-        /// <summary>The page's DOM after its scripts ran for that many seconds, from headless Chromium.</summary>
-        public string Dom(string path, int seconds = 2)
+        /// <summary>The page's DOM after its scripts ran for that many seconds, from headless Chromium of that language.</summary>
+        public string Dom(string path, int seconds = 2, string language = "en-US")
         {
             string profile = Path.Combine(Dir, "chromium-" + Guid.NewGuid().ToString("N"));
-            ProcessStartInfo start = new ProcessStartInfo("chromium", "--headless --no-sandbox --disable-gpu --disable-quic --no-first-run --disable-background-networking --disable-component-update --disable-sync --host-resolver-rules=\"MAP * ~NOTFOUND, EXCLUDE 127.0.0.1\" --user-data-dir=" + profile + " --virtual-time-budget=" + seconds * 1000 + " --dump-dom \"" + url + path + "\"");
+            ProcessStartInfo start = new ProcessStartInfo("chromium", "--headless --no-sandbox --disable-gpu --disable-quic --no-first-run --disable-background-networking --disable-component-update --disable-sync --accept-lang=" + language + " --host-resolver-rules=\"MAP * ~NOTFOUND, EXCLUDE 127.0.0.1\" --user-data-dir=" + profile + " --virtual-time-budget=" + seconds * 1000 + " --dump-dom \"" + url + path + "\"");
             start.Environment["TZ"] = "Etc/GMT+3";
             start.RedirectStandardOutput = true;
             start.RedirectStandardError = true;
