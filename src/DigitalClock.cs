@@ -1518,7 +1518,7 @@ namespace DigitalClockWebpart
             output += "</div>";
 
 
-            output += "<script language=\"javascript\">\n" +
+            output += "<script language=\"javascript\">\n(function(){\n" +
 
                 "var localDate=new Date();\n" +
                 "var serverDate=new Date('" + dt1.ToString(CultureInfo.InvariantCulture) + "');\n" +
@@ -1771,12 +1771,12 @@ namespace DigitalClockWebpart
 
             // Each tick reschedules itself after one second. The global "t" is overwritten by
             // every instance on the page.
-            output += "t=setTimeout(\"curTime" + ClockInstanceCounter.ToString() + "()\",1000)\n";
+            output += "t=setTimeout(curTime" + ClockInstanceCounter.ToString() + ",1000)\n";
             output += "}\n";
 
 
             output += "curTime" + ClockInstanceCounter.ToString() + "();\n";
-            output += "</script>\n";
+            output += "})();\n</script>\n";
 
             // if there is a parent iframe(s) with QS ifr=? add iframe height resizing script
             if (System.Web.HttpContext.Current.Request.QueryString["ifr"] != null)

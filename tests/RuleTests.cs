@@ -138,6 +138,9 @@ namespace DigitalClock.Tests
             string offset = Site.Text(site.Dom("Part.aspx?" + Site.P("SuppressSeconds", "true") + Site.P("ClockOffset", "90")), @"javaclock\d+");
             Assert.Matches(@"^\d\d:\d\d$", offset);
             Site.AssertClock(Site.BrowserNow.AddMinutes(90), offset);
+            string two = site.Dom("Two.aspx");
+            Assert.Matches(@"^\d\d:\d\d:\d\d$", Site.Text(two, @"javaclock\d+"));
+            Assert.Matches(@"^\d?\d:\d\d:\d\d [AP]M$", Site.Text(two.Substring(two.IndexOf("id=\"second\"")), @"javaclock\d+"));
         }
     }
 }
