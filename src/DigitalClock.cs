@@ -366,6 +366,7 @@ namespace DigitalClockWebpart
 
 
         System.Web.UI.WebControls.WebParts.IWebPartField myProvider;
+        [ThreadStatic]
         private static int ClockInstanceCounter = 0;
 
         string currentUICulture = "";
@@ -446,8 +447,9 @@ namespace DigitalClockWebpart
 
             ClockInstanceCounter++;
             // The static counter gives each instance on a page distinct element IDs and a distinct
-            // curTimeN function. It is shared by all requests in the app domain and wraps at 25,
-            // so the IDs are only distinct per page while fewer than 25 render between wraps.
+            // curTimeN function. It is kept per thread, so a request rendering on another thread
+            // does not change it mid-render, and wraps at 25, so the IDs are only distinct per
+            // page while fewer than 25 render between wraps.
             ClockInstanceCounter = ClockInstanceCounter % 25;
             
             bool isTrace = false;
