@@ -1167,7 +1167,7 @@ namespace DigitalClockWebpart
                     // This throws on a non-numeric size. For example, "15" gives a 150-pixel
                     // frame, and values above 100 are capped at 1000 pixels.
                     if (!String.IsNullOrEmpty(_TimeFontSize))
-                        m = Int32.Parse(_TimeFontSize) * 10;
+                        m = (int)(Double.Parse(_TimeFontSize, CultureInfo.InvariantCulture) * 10);
 
                     if (m > 1000)
                         m = 1000;
