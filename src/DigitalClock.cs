@@ -1218,6 +1218,7 @@ namespace DigitalClockWebpart
 
             if (!string.IsNullOrEmpty(timeZones))
             {
+                string outputBeforeWorldClocks = output;
                 try
                 {
                     string wcImagesPath = ConfigurationSettings.AppSettings["AEDC_FlagURL"];
@@ -1242,7 +1243,7 @@ namespace DigitalClockWebpart
                         string ttzone = tt;
                         bool worldclockBorder = false;
                         // An empty entry, such as one left by a trailing ";", makes Substring(0,
-                        // 1) throw. The catch below then replaces the whole output with the format
+                        // 1) throw. The catch below then replaces the world clocks with the format
                         // message.
                         if (ttzone.Substring(0, 1) == "*")
                         {
@@ -1264,7 +1265,7 @@ namespace DigitalClockWebpart
 
                         // If an entry has no "/", IndexOf returns -1. The whole entry is then
                         // taken as the offset or zone ID, and the later Substring(0, x) throws.
-                        // That is caught below and replaces all output.
+                        // That is caught below and replaces the world clocks.
                         int x = ttzone.IndexOf("/"); // split offset from country name
                         string y = ttzone.Substring(x + 1);
 
@@ -1498,9 +1499,10 @@ namespace DigitalClockWebpart
                 }
                 catch (Exception e)
                 {
-                    // This assigns rather than appends, so any parsing error discards everything
-                    // rendered so far, including the main clock markup and the opening div.
-                    output = "'World Clock Locations' setting not properly formatted!";
+                    // Any parsing error discards the world clocks rendered so far and their script,
+                    // and keeps the main clock markup and the opening div.
+                    output = outputBeforeWorldClocks + "'World Clock Locations' setting not properly formatted!";
+                    javaScriptWorldClock = "";
                 }
             }
 

@@ -69,7 +69,7 @@ namespace DigitalClock.Tests
             Assert.Contains("<li>Error: Could not find this system time zone ID: No/Zone", html);
             foreach (string malformed in new[] { "Paris", "Rome/1;" })
             {
-                Assert.Contains("<h3></h3>'World Clock Locations' setting not properly formatted!</div><script", site.Get("Part.aspx?wp=1&timezones=" + Uri.EscapeDataString(malformed)));
+                Assert.Matches("id=javaclock\\d+></span>'World Clock Locations' setting not properly formatted!</div><script", site.Get("Part.aspx?wp=1&timezones=" + Uri.EscapeDataString(malformed)));
             }
         }
 
