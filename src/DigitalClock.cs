@@ -462,9 +462,9 @@ namespace DigitalClockWebpart
 
             string output = "";
             string protocol = "s";
-            string timeStyle = "";
-            string dateStyle = "";
-            string bcres = "";
+            string css = "";
+            string dateFormat = "";
+            string monthNames = "";
             bool isSeconds = !_SuppressSeconds;
                         
             string wtimestyle = "";
@@ -540,11 +540,11 @@ namespace DigitalClockWebpart
 
 
             bool worldbold = false;
-            string dst1 = "0";
-            string dst2 = "25";
-            string bgDay = "gray";
-            string bgNight = "yellow";
-            string dtf = "";
+            string dayStartHour = "0";
+            string dayEndHour = "25";
+            string nightBackgroundColor = "gray";
+            string nightCityColor = "yellow";
+            string calendar = "";
             bool useServerTime = false;
             int serverOffsetTest = 0;
 
@@ -579,13 +579,13 @@ namespace DigitalClockWebpart
             }
 
             string footer = "";
-            string timeOverride = "";
+            string dayNames = "";
             
 
             // main clock style
             string updatedClockStyle = ConfigurationSettings.AppSettings["AEDC_ClockStyle"];
             string additionalClockStyle = "";
-            string analogWorldClockSize = "99";
+            string mainClockTimeZone = "99";
             bool isZeroDigits = true;
 
 
@@ -612,10 +612,10 @@ namespace DigitalClockWebpart
                 switch (key.ToLower())
                 {
                     case "css":
-                        timeStyle = value;
+                        css = value;
                         break;
                     case "dateformat":
-                        dateStyle = value;
+                        dateFormat = value;
                         break;
                     case "datestyle":
                         updatedDateStyle = value;
@@ -645,31 +645,28 @@ namespace DigitalClockWebpart
                         isSeconds = value != "0";
                         break;
                     case "daytime":
-                        string daytime = value;
                         // The format is "start-end" in whole hours. For example, "7-19" marks
                         // night when the hour is below 7 or at least 19. The default "0-25" never
                         // marks night.
-                        int y = daytime.IndexOf("-");
+                        int y = value.IndexOf("-");
                         if (y > 0)
                         {
-                            dst2 = daytime.Substring(y + 1);
-                            dst1 = daytime.Substring(0, y);
+                            dayEndHour = value.Substring(y + 1);
+                            dayStartHour = value.Substring(0, y);
                         }
                         break;
                     case "nightcolors":
-                        string nightcolors = value;
-                        // The format is "night,day". The first colour is the night colour and the
-                        // second is the day colour. In the script the two variables swap roles:
-                        // bgDay is applied to the cell background at night.
-                        int x2 = nightcolors.IndexOf(",");
+                        // The format is "city,background": the colours of a world clock's city
+                        // name and of its cell background at night.
+                        int x2 = value.IndexOf(",");
                         if (x2 > 0)
                         {
-                            bgDay = nightcolors.Substring(x2 + 1);
-                            bgNight = nightcolors.Substring(0, x2);
+                            nightBackgroundColor = value.Substring(x2 + 1);
+                            nightCityColor = value.Substring(0, x2);
                         }
                         break;
                     case "calendar":
-                        dtf = value;
+                        calendar = value;
                         break;
                     case "servertime":
                         useServerTime = value == "1";
@@ -688,19 +685,18 @@ namespace DigitalClockWebpart
                     case "footer":
                         footer = value;
                         break;
-                    // The "timezone" option sets the main clock's offset argument, despite its
-                    // variable name.
+                    // The "timezone" option sets the main clock's offset argument.
                     case "timezone":
-                        analogWorldClockSize = value;
+                        mainClockTimeZone = value;
                         break;
                     case "leadingzero":
                         isZeroDigits = value == "1";
                         break;
                     case "months":
-                        bcres = value;
+                        monthNames = value;
                         break;
                     case "days":
-                        timeOverride = value;
+                        dayNames = value;
                         break;
                     case "trace":
                         isTrace = value == "1";
@@ -1057,11 +1053,11 @@ namespace DigitalClockWebpart
 
             if (!_HideDate && !onlyClocks)
             {
-                if (!String.IsNullOrEmpty(dateStyle))
+                if (!String.IsNullOrEmpty(dateFormat))
                 {
-                    output += "<span id=aeClockDate" + ClockInstanceCounter.ToString() + " style='" + updatedDateStyle + "'>" + dt1.ToString(dateStyle, CultureInfo.CurrentUICulture) + "</span><br/>";
+                    output += "<span id=aeClockDate" + ClockInstanceCounter.ToString() + " style='" + updatedDateStyle + "'>" + dt1.ToString(dateFormat, CultureInfo.CurrentUICulture) + "</span><br/>";
                 }
-                else if (dtf == "hijri")
+                else if (calendar == "hijri")
                 {
                     HijriCalendar hc = new HijriCalendar();
                     CultureInfo ciah = new CultureInfo("ar-SA");
@@ -1076,7 +1072,7 @@ namespace DigitalClockWebpart
                     output += "<span id=aeClockDN" + ClockInstanceCounter.ToString() + " style='" + updatedDateStyle + "'>" + dt1.ToString("dddddd", ciah.DateTimeFormat) + "</span><br />";
 
                 }
-                else if (dtf == "gregorian") // force gregorian calendar 
+                else if (calendar == "gregorian") // force gregorian calendar 
                 {
                     GregorianCalendar hc = new GregorianCalendar();
                     CultureInfo ciah = new CultureInfo("ar-OM");
@@ -1172,17 +1168,17 @@ namespace DigitalClockWebpart
                     if (m > 1000)
                         m = 1000;
 
-                    // This overwrites analogWorldClockSize. Any later use of that variable in this
+                    // This overwrites mainClockTimeZone. Any later use of that variable in this
                     // request sees the hour value instead of the "timezone" option.
                     if (_ClockOffset != 0)
                     {
                         // Integer division keeps only whole hours. For example, 90 minutes becomes
                         // 1 and -30 becomes 0, so the iframe clock drops any part of an hour.
                         int hrs = _ClockOffset / 60;
-                        analogWorldClockSize = hrs.ToString();
+                        mainClockTimeZone = hrs.ToString();
                     }
 
-                    string flashVars = swfPath + "AEClock.htm?bgc=" + mainClockColor44 + "&w=" + m + "&utc=" + analogWorldClockSize;
+                    string flashVars = swfPath + "AEClock.htm?bgc=" + mainClockColor44 + "&w=" + m + "&utc=" + mainClockTimeZone;
                     output += "<iframe width='" + m + "' height='" + m + "' frameborder='0' style='border:0' src='" + flashVars + "'></iframe>";
                 }
             }
@@ -1534,9 +1530,9 @@ namespace DigitalClockWebpart
 
 
             output += "var month_names = new Array(12)\n";
-            if (!string.IsNullOrEmpty(bcres))
+            if (!string.IsNullOrEmpty(monthNames))
             {
-                string[] mns = bcres.Split(',');
+                string[] mns = monthNames.Split(',');
                 // Month names come from the comma-separated "months" option in the order January
                 // to December. Fewer than 12 names leave later months undefined.
                 for (int mn=0; mn<mns.Length;mn++)
@@ -1564,9 +1560,9 @@ namespace DigitalClockWebpart
 
             output += "var day_names = new Array(7)\n";
 
-            if (!string.IsNullOrEmpty(timeOverride))
+            if (!string.IsNullOrEmpty(dayNames))
             {
-                string[] tos = timeOverride.Split(',');
+                string[] tos = dayNames.Split(',');
                 for (int to = 0; to < tos.Length; to++)
                 {
                     output += "day_names[" + to + "] = '" + tos[to] + "'\n";
@@ -1652,7 +1648,7 @@ namespace DigitalClockWebpart
             "var sec=now.getSeconds();\n" +
 
             "var ap = \"\";\n";
-            output += "var night = (hrs<" + dst1 + " || hrs>=" + dst2 + ");\n";
+            output += "var night = (hrs<" + dayStartHour + " || hrs>=" + dayEndHour + ");\n";
 
 
             // Hours are padded before the AM/PM block. In JavaScript, the later comparisons and
@@ -1692,8 +1688,8 @@ namespace DigitalClockWebpart
             output += "  return(hrs + ':' + min + seconds + ap)}\n" +
             "else {\n" +
                 "  if (night) {\n" +
-                "    document.getElementById(cellID).style.backgroundColor='" + bgDay + "';\n" +
-                "    document.getElementById(cellID + 'city').style.color='" + bgNight + "';\n" +
+                "    document.getElementById(cellID).style.backgroundColor='" + nightBackgroundColor + "';\n" +
+                "    document.getElementById(cellID + 'city').style.color='" + nightCityColor + "';\n" +
                 "  }\n";
             if (_WorldClockShowDate || _WorldClockShowDayOfWeek)
             {
@@ -1751,7 +1747,7 @@ namespace DigitalClockWebpart
             // each tick. That needs the span IDs written by the matching date branch above.
             if (!_HideDate && _UseLocalDate && !onlyClocks)
             {
-                if (String.IsNullOrEmpty(dateStyle))
+                if (String.IsNullOrEmpty(dateFormat))
                 {
                     output += "document.getElementById('aeClockMM" + ClockInstanceCounter.ToString() + "').innerHTML = dateString('MM');\n" +
                     "document.getElementById('aeClockDD" + ClockInstanceCounter.ToString() + "').innerHTML = dateString('DD');\n" +
@@ -1768,7 +1764,7 @@ namespace DigitalClockWebpart
 
             if (!personalUse && !onlyClocks)
             {
-                output += "document.getElementById('javaclock" + ClockInstanceCounter.ToString() + "').innerHTML=timeString(" + analogWorldClockSize + ");\n";
+                output += "document.getElementById('javaclock" + ClockInstanceCounter.ToString() + "').innerHTML=timeString(" + mainClockTimeZone + ");\n";
             } // end personal use
 
             output += javaScriptWorldClock;
@@ -1797,9 +1793,9 @@ namespace DigitalClockWebpart
                 writer.Write(bcHeightIframe);
             }
 
-            if (!string.IsNullOrEmpty(timeStyle))
+            if (!string.IsNullOrEmpty(css))
             {
-                output += "<style>" + timeStyle + "</style>";
+                output += "<style>" + css + "</style>";
             }
 
             writer.Write(output);
