@@ -491,21 +491,21 @@ namespace DigitalClockWebpart
 
             // check for connected / connections / web part parameters
 
-            string tempFontColor = _TimeFontColor;
-            string tempFontColorEnableQS = System.Web.HttpContext.Current.Request.QueryString["fgc"];
-            if (!string.IsNullOrEmpty(tempFontColorEnableQS))
+            string timeFontColor = _TimeFontColor;
+            string timeFontColorFromQuery = System.Web.HttpContext.Current.Request.QueryString["fgc"];
+            if (!string.IsNullOrEmpty(timeFontColorFromQuery))
             {
-                tempFontColor = EncodeAttributeValue(tempFontColorEnableQS);
+                timeFontColor = EncodeAttributeValue(timeFontColorFromQuery);
             }
 
 
             // Only the part before the first ";" is used. This keeps a colour value from extending
             // into extra style declarations.
-            if (tempFontColor.Contains(";"))
+            if (timeFontColor.Contains(";"))
             {
-                string[] fc = tempFontColor.Split(';');
+                string[] fc = timeFontColor.Split(';');
 
-                tempFontColor = fc[0];
+                timeFontColor = fc[0];
             }
 
             string fontsize = "8pt";
@@ -530,12 +530,12 @@ namespace DigitalClockWebpart
             string updatedWorldTimeStyle = ConfigurationSettings.AppSettings["AEDC_WorldTimeStyle"];
             if (string.IsNullOrEmpty(updatedWorldTimeStyle))
             {
-                updatedWorldTimeStyle = "text-align:center; font-size:" + fontsize + "; font-family:Segoe UI, Verdana, Sans-Serif; color:" + tempFontColor;
+                updatedWorldTimeStyle = "text-align:center; font-size:" + fontsize + "; font-family:Segoe UI, Verdana, Sans-Serif; color:" + timeFontColor;
             }
 
             if (isSharePointPage)
             {
-                updatedWorldTimeStyle = "text-align:center;font-size:17px;color:"+tempFontColor+";display:inline-block;margin-top:5px;white-space:nowrap";
+                updatedWorldTimeStyle = "text-align:center;font-size:17px;color:"+timeFontColor+";display:inline-block;margin-top:5px;white-space:nowrap";
             }
 
 
@@ -755,10 +755,10 @@ namespace DigitalClockWebpart
                 imagePath = "/_layouts/15/images/QuavaDexWebpart/";
             }
 
-            string swfPath = "/_layouts/QuavaDexWebpart/";
+            string layoutsPath = "/_layouts/QuavaDexWebpart/";
             if (sharepointVersion >= 15)
             {
-                swfPath = "/_layouts/15/QuavaDexWebpart/";
+                layoutsPath = "/_layouts/15/QuavaDexWebpart/";
             }
 
             if (isTrace)
@@ -934,22 +934,22 @@ namespace DigitalClockWebpart
                 dmp += "<li>ua=" + HttpUtility.HtmlEncode(ua);
             }
 
-            bool personalUse = false;
+            bool hideTextClock = false;
 
 
             if (_Analog && bc == 4)
             {
-                personalUse = true;
+                hideTextClock = true;
             }
 
             if (onlyClocks)
             {
-                personalUse = true;
+                hideTextClock = true;
             }
 
             if (isIpad)
             {
-                personalUse = false;
+                hideTextClock = false;
             }
 
 
@@ -976,19 +976,19 @@ namespace DigitalClockWebpart
 
 
             // main clock background color
-            string mainClockColor44 = _BackgroundColor;
-            string mainClockColor44overrideQS = System.Web.HttpContext.Current.Request.QueryString["bgc"];
-            if (!string.IsNullOrEmpty(mainClockColor44overrideQS))
+            string mainClockColor = _BackgroundColor;
+            string mainClockColorFromQuery = System.Web.HttpContext.Current.Request.QueryString["bgc"];
+            if (!string.IsNullOrEmpty(mainClockColorFromQuery))
             {
-                mainClockColor44 = EncodeAttributeValue(mainClockColor44overrideQS);
+                mainClockColor = EncodeAttributeValue(mainClockColorFromQuery);
             }
 
             if (String.IsNullOrEmpty(updatedClockStyle))
             {
                 updatedClockStyle = "padding:10px; align:center; text-align:center; margin:0 auto";
-                if (!string.IsNullOrEmpty(mainClockColor44))
+                if (!string.IsNullOrEmpty(mainClockColor))
                 {
-                    updatedClockStyle += ";background-color:" + mainClockColor44 + "";
+                    updatedClockStyle += ";background-color:" + mainClockColor + "";
                 }
                 else
                 {
@@ -997,9 +997,9 @@ namespace DigitalClockWebpart
             }
             else
             {
-                if (!String.IsNullOrEmpty(mainClockColor44))
+                if (!String.IsNullOrEmpty(mainClockColor))
                 {
-                    updatedClockStyle += ";background-color:" + mainClockColor44 + "";
+                    updatedClockStyle += ";background-color:" + mainClockColor + "";
                 }
             }
 
@@ -1010,14 +1010,14 @@ namespace DigitalClockWebpart
             }
 
 
-            string originalTimeStyle = "text-align:center; font-size:" + DateFontSize + "pt; font-family:Segoe UI, Calibri, Verdana, Sans-Serif; color:" + _DateFontColor + "; margin-bottom:-20px; line-height:95%";
-            string originalTimeStyle3 = "text-align:center; font-size:" + TimeFontSize + "pt; font-family:Verdana, Sans-Serif; color:" + tempFontColor + "; line-height:25pt";
+            string dayOfMonthStyle = "text-align:center; font-size:" + DateFontSize + "pt; font-family:Segoe UI, Calibri, Verdana, Sans-Serif; color:" + _DateFontColor + "; margin-bottom:-20px; line-height:95%";
+            string mainTimeStyle = "text-align:center; font-size:" + TimeFontSize + "pt; font-family:Verdana, Sans-Serif; color:" + timeFontColor + "; line-height:25pt";
 
 
             
             if (!string.IsNullOrEmpty(wtimestyle))
             {
-                originalTimeStyle3 = wtimestyle;
+                mainTimeStyle = wtimestyle;
             }
 
 
@@ -1068,7 +1068,7 @@ namespace DigitalClockWebpart
                     }
 
                     output += "<span id=aeClockMM" + ClockInstanceCounter.ToString() + " style='" + updatedDateStyle + "'>" + dt1.ToString("MMMM", ciah.DateTimeFormat) + "&nbsp;" + dt1.ToString("yyyy", ciah.DateTimeFormat) + "</span><br />";
-                    output += "<span id=aeClockDD" + ClockInstanceCounter.ToString() + " style='" + originalTimeStyle + "'>" + hc.GetDayOfMonth(dt1) + "</span><br />";
+                    output += "<span id=aeClockDD" + ClockInstanceCounter.ToString() + " style='" + dayOfMonthStyle + "'>" + hc.GetDayOfMonth(dt1) + "</span><br />";
                     output += "<span id=aeClockDN" + ClockInstanceCounter.ToString() + " style='" + updatedDateStyle + "'>" + dt1.ToString("dddddd", ciah.DateTimeFormat) + "</span><br />";
 
                 }
@@ -1085,13 +1085,13 @@ namespace DigitalClockWebpart
                     if (currentUICulture.StartsWith("ar-")) // for Arabic use Jan instead of the default Arabic month name
                     {
                         output += "<span id=aeClockMM" + ClockInstanceCounter.ToString() + " style='" + updatedDateStyle + "'>" + ciah.DateTimeFormat.GetMonthName(hc.GetMonth(dt1)) + "&nbsp;" + dt1.Year.ToString() + "</span><br />";
-                        output += "<span id=aeClockDD" + ClockInstanceCounter.ToString() + " style='" + originalTimeStyle + "'>" + hc.GetDayOfMonth(dt1) + "</span><br />";
+                        output += "<span id=aeClockDD" + ClockInstanceCounter.ToString() + " style='" + dayOfMonthStyle + "'>" + hc.GetDayOfMonth(dt1) + "</span><br />";
                         output += "<span id=aeClockDN" + ClockInstanceCounter.ToString() + " style='" + updatedDateStyle + "'>" + dt1.ToString("dddddd", ciah.DateTimeFormat) + "</span><br />";
                     }
                     else
                     {
                         output += "<span id=aeClockMM" + ClockInstanceCounter.ToString() + " style='" + updatedDateStyle + "'>" + dt1.ToString("MMMM", CultureInfo.CurrentUICulture) + "&nbsp;" + dt1.Year.ToString() + "</span><br />";
-                        output += "<span id=aeClockDD" + ClockInstanceCounter.ToString() + " style='" + originalTimeStyle + "'>" + dt1.Day.ToString() + "</span><br />";
+                        output += "<span id=aeClockDD" + ClockInstanceCounter.ToString() + " style='" + dayOfMonthStyle + "'>" + dt1.Day.ToString() + "</span><br />";
                         output += "<span id=aeClockDN" + ClockInstanceCounter.ToString() + " style='" + updatedDateStyle + "'>" + dt1.ToString("dddddd", CultureInfo.CurrentUICulture) + "</span><br />";
                     }
                     
@@ -1099,7 +1099,7 @@ namespace DigitalClockWebpart
                 else
                 {
                     output += "<span id=aeClockMM" + ClockInstanceCounter.ToString() + " style='" + updatedDateStyle + "'>" + dt1.ToString("MMMM", CultureInfo.CurrentUICulture) + "&nbsp;" + dt1.Year.ToString() + "</span><br />";
-                    output += "<span id=aeClockDD" + ClockInstanceCounter.ToString() + " style='" + originalTimeStyle + "'>" + dt1.Day.ToString() + "</span><br />";
+                    output += "<span id=aeClockDD" + ClockInstanceCounter.ToString() + " style='" + dayOfMonthStyle + "'>" + dt1.Day.ToString() + "</span><br />";
                     output += "<span id=aeClockDN" + ClockInstanceCounter.ToString() + " style='" + updatedDateStyle + "'>" + dt1.ToString("dddddd", CultureInfo.CurrentUICulture) + "</span><br />";
                 }
             }
@@ -1153,9 +1153,9 @@ namespace DigitalClockWebpart
             clockDialPicture = "image=" + clockDialPicture;
 
 
-            // personalUse selects the iframe clock page instead of the script-driven text clock.
-            // On iOS user agents it is always off.
-            if (personalUse)
+            // hideTextClock replaces the script-driven text clock with the iframe clock page, or
+            // with nothing when only world clocks are shown. On iOS user agents it is always off.
+            if (hideTextClock)
             {
                 if (!onlyClocks)
                 {
@@ -1178,13 +1178,13 @@ namespace DigitalClockWebpart
                         mainClockTimeZone = hrs.ToString();
                     }
 
-                    string flashVars = swfPath + "AEClock.htm?bgc=" + mainClockColor44 + "&w=" + m + "&utc=" + mainClockTimeZone;
-                    output += "<iframe width='" + m + "' height='" + m + "' frameborder='0' style='border:0' src='" + flashVars + "'></iframe>";
+                    string clockPageUrl = layoutsPath + "AEClock.htm?bgc=" + mainClockColor + "&w=" + m + "&utc=" + mainClockTimeZone;
+                    output += "<iframe width='" + m + "' height='" + m + "' frameborder='0' style='border:0' src='" + clockPageUrl + "'></iframe>";
                 }
             }
             else
             {
-                output += "<span style='" + originalTimeStyle3 + "' id=javaclock" + ClockInstanceCounter.ToString() + "></span>";
+                output += "<span style='" + mainTimeStyle + "' id=javaclock" + ClockInstanceCounter.ToString() + "></span>";
             }
 
 
@@ -1362,8 +1362,8 @@ namespace DigitalClockWebpart
                             }
                             output += ">";
 
-                            string flashVars = swfPath + "AEClock.htm?bgc=" + mainClockColor44 + "&w=" + AnalogWorldClockSize + "&utc=" + y;
-                            output += "<iframe width='" + AnalogWorldClockSize + "' height='" + AnalogWorldClockSize + "' frameborder='0' style='border:0' src='" + flashVars + "'></iframe>";
+                            string clockPageUrl = layoutsPath + "AEClock.htm?bgc=" + mainClockColor + "&w=" + AnalogWorldClockSize + "&utc=" + y;
+                            output += "<iframe width='" + AnalogWorldClockSize + "' height='" + AnalogWorldClockSize + "' frameborder='0' style='border:0' src='" + clockPageUrl + "'></iframe>";
 
                             output += "<p id=worldclock" + ccIndex + "cellcity style='" + updatedWorldDateStyle + "'>" + (timeZonesFromQuery ? HttpUtility.HtmlEncode(ttzone.Substring(0, x)) : ttzone.Substring(0, x)) + "</p>";
                             if (isWorldClockInline)
@@ -1762,10 +1762,10 @@ namespace DigitalClockWebpart
 
 
 
-            if (!personalUse && !onlyClocks)
+            if (!hideTextClock && !onlyClocks)
             {
                 output += "document.getElementById('javaclock" + ClockInstanceCounter.ToString() + "').innerHTML=timeString(" + mainClockTimeZone + ");\n";
-            } // end personal use
+            } // end hide text clock
 
             output += javaScriptWorldClock;
 
