@@ -1223,8 +1223,8 @@ namespace DigitalClockWebpart
                         wcImagesPath = "http://www.torvatec.example/flags/24";
                     }
 
-                    string[] tza = timeZones.Split(';'); // foreach world clock city
-                    string wclockstyle2 = ";padding-left:4px;padding-right:4px";
+                    string[] locations = timeZones.Split(';'); // foreach world clock city
+                    string worldClockPadding = ";padding-left:4px;padding-right:4px";
 
                     // Inline layout is inferred from "float:left" in the world clock CSS.
                     // Otherwise the clocks go in a single table row.
@@ -1234,7 +1234,7 @@ namespace DigitalClockWebpart
                         output += "<table class=AEDCWorldClocks align=center cellpadding=2 cellspacing=2 border=0 style='" + updatedClockStyle + "'><tr>";
                     }
                     int n = 0; // n is the counter to determine whether to start with a new table for the world clock(s)
-                    foreach (string tt in tza)
+                    foreach (string tt in locations)
                     {
                         string ttzone = tt;
                         bool worldclockBorder = false;
@@ -1263,17 +1263,17 @@ namespace DigitalClockWebpart
                         // taken as the offset or zone ID, and the later Substring(0, x) throws.
                         // That is caught below and replaces the world clocks.
                         int x = ttzone.IndexOf("/"); // split offset from country name
-                        string y = ttzone.Substring(x + 1);
+                        string offset = ttzone.Substring(x + 1);
 
                         string countrySuffix = "";
                         // An optional ":suffix" after the offset names the flag image file. It
                         // only has to be more than one character into the value, because cs must
                         // be greater than 0.
-                        int cs = y.IndexOf(":");
+                        int cs = offset.IndexOf(":");
                         if (cs > 0)
                         {
-                            countrySuffix = y.Substring(cs + 1);
-                            y = y.Substring(0, cs);
+                            countrySuffix = offset.Substring(cs + 1);
+                            offset = offset.Substring(0, cs);
                             if (timeZonesFromQuery)
                             {
                                 countrySuffix = EncodeAttributeValue(countrySuffix);
@@ -1285,37 +1285,37 @@ namespace DigitalClockWebpart
 
                         if (isTrace)
                         {
-                            dmp += "<li>Offset / Time Zone ID=" + HttpUtility.HtmlEncode(y);
+                            dmp += "<li>Offset / Time Zone ID=" + HttpUtility.HtmlEncode(offset);
                         }
 
 
                         // An entry whose part after the slash parses as an invariant-culture
                         // number is used directly as an hour offset. Anything else is looked up as
                         // a Windows time zone ID.
-                        if (!double.TryParse(y, System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out z))
+                        if (!double.TryParse(offset, System.Globalization.NumberStyles.Float, CultureInfo.InvariantCulture, out z))
                         {
                             // attempt to use a registered .NET time zone ID
 
                             try
                             {
                                 DateTimeOffset ptime = DateTimeOffset.UtcNow;
-                                TimeZoneInfo tzone = TimeZoneInfo.FindSystemTimeZoneById(y);
+                                TimeZoneInfo tzone = TimeZoneInfo.FindSystemTimeZoneById(offset);
                                 ptime = TimeZoneInfo.ConvertTime(ptime, tzone);
 
                                 // The offset is converted to decimal hours. For example, +05:30
                                 // gives 30/60 + 5 = 5.5, and -03:30 gives -0.5 + -3 = -3.5,
                                 // because both parts carry the sign.
-                                string offsett = ((Double)ptime.Offset.Minutes / 60 + (Double)ptime.Offset.Hours).ToString();
+                                string offsetHours = ((Double)ptime.Offset.Minutes / 60 + ptime.Offset.Hours).ToString();
 
                                 if (isTrace)
                                 {
-                                    dmp += "<li>Offset from time zone \"" + HttpUtility.HtmlEncode(y) + "\"=" + offsett + "h";
+                                    dmp += "<li>Offset from time zone \"" + HttpUtility.HtmlEncode(offset) + "\"=" + offsetHours + "h";
                                 }
 
                                 // ToString uses the current culture, so a comma decimal separator
                                 // is turned back into a dot. The value is written straight into
                                 // JavaScript as a number literal.
-                                y = offsett.Replace(",", "."); // decimal separator depends on the culture (e.g. in Germany it is +5,5)
+                                offset = offsetHours.Replace(",", "."); // decimal separator depends on the culture (e.g. in Germany it is +5,5)
                             }
                             catch (Exception exx)
                             {
@@ -1324,9 +1324,9 @@ namespace DigitalClockWebpart
                                 // clock then falls back to UTC (offset 0).
                                 isTrace = true;
 
-                                dmp += "<li>Error: Could not find this system time zone ID: " + HttpUtility.HtmlEncode(y) + ", Error message: " + HttpUtility.HtmlEncode(exx.Message) + "<br>";
+                                dmp += "<li>Error: Could not find this system time zone ID: " + HttpUtility.HtmlEncode(offset) + ", Error message: " + HttpUtility.HtmlEncode(exx.Message) + "<br>";
 
-                                y = "0";
+                                offset = "0";
                             }
 
                         }
@@ -1358,11 +1358,11 @@ namespace DigitalClockWebpart
                             }
                             else if (!worldclockBorder)
                             {
-                                output += " style='" + wclockstyle2 + "'";
+                                output += " style='" + worldClockPadding + "'";
                             }
                             output += ">";
 
-                            string clockPageUrl = layoutsPath + "AEClock.htm?bgc=" + mainClockColor + "&w=" + AnalogWorldClockSize + "&utc=" + y;
+                            string clockPageUrl = layoutsPath + "AEClock.htm?bgc=" + mainClockColor + "&w=" + AnalogWorldClockSize + "&utc=" + offset;
                             output += "<iframe width='" + AnalogWorldClockSize + "' height='" + AnalogWorldClockSize + "' frameborder='0' style='border:0' src='" + clockPageUrl + "'></iframe>";
 
                             output += "<p id=worldclock" + ccIndex + "cellcity style='" + updatedWorldDateStyle + "'>" + (timeZonesFromQuery ? HttpUtility.HtmlEncode(ttzone.Substring(0, x)) : ttzone.Substring(0, x)) + "</p>";
@@ -1416,7 +1416,7 @@ namespace DigitalClockWebpart
                                 {
                                     t = "border-left:1px solid #999999;";
                                 }
-                                output += " style='" + t + updatedWorldClockStyle + wclockstyle2 + "'";
+                                output += " style='" + t + updatedWorldClockStyle + worldClockPadding + "'";
                             }
                             else
                             {
@@ -1424,11 +1424,11 @@ namespace DigitalClockWebpart
                                 {
                                     if (isWorldClockInline)
                                     {
-                                        output += " style='" + wclockstyle2 + "'";
+                                        output += " style='" + worldClockPadding + "'";
                                     }
                                     else
                                     {
-                                        output += " style='border-left:1px solid #999999;" + wclockstyle2 + "'";
+                                        output += " style='border-left:1px solid #999999;" + worldClockPadding + "'";
                                     }
                                 }
                             }
@@ -1478,7 +1478,7 @@ namespace DigitalClockWebpart
                             // The element ID here must match the span written above (worldclock +
                             // counter + n). The timeString result also needs the "cell" ID to
                             // apply night colours.
-                            javaScriptWorldClock += "document.getElementById(\"worldclock" + ClockInstanceCounter.ToString() + n.ToString() + "\").innerHTML = timeString(" + y + ",'worldclock" + ccIndex + "cell');";
+                            javaScriptWorldClock += "document.getElementById(\"worldclock" + ClockInstanceCounter.ToString() + n.ToString() + "\").innerHTML = timeString(" + offset + ",'worldclock" + ccIndex + "cell');";
                         }
 
 
