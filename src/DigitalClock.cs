@@ -591,12 +591,11 @@ namespace DigitalClockWebpart
 
             // read app settings override options
 
-            string options = _Options;
             // Options are "key=value" pairs separated by "|". Keys are case-insensitive and
             // unknown keys are ignored. An item without "=" becomes a key with an empty value, and
             // the last duplicate wins.
-            string[] moptions = options.Split('|');
-            foreach (string option in moptions)
+            string[] options = _Options.Split('|');
+            foreach (string option in options)
             {
                 string key = option;
                 string value = "";
@@ -988,7 +987,7 @@ namespace DigitalClockWebpart
                 updatedClockStyle = "padding:10px; align:center; text-align:center; margin:0 auto";
                 if (!string.IsNullOrEmpty(mainClockColor))
                 {
-                    updatedClockStyle += ";background-color:" + mainClockColor + "";
+                    updatedClockStyle += ";background-color:" + mainClockColor;
                 }
                 else
                 {
@@ -999,7 +998,7 @@ namespace DigitalClockWebpart
             {
                 if (!String.IsNullOrEmpty(mainClockColor))
                 {
-                    updatedClockStyle += ";background-color:" + mainClockColor + "";
+                    updatedClockStyle += ";background-color:" + mainClockColor;
                 }
             }
 
@@ -1130,7 +1129,7 @@ namespace DigitalClockWebpart
             {
                 HttpRequest httpRequest = System.Web.HttpContext.Current.Request;
                 string siteProtocol = httpRequest.Url.Scheme;
-                string siteDomain = httpRequest.Url.Host.ToString();
+                string siteDomain = httpRequest.Url.Host;
                 if (isTrace)
                 {
                     dmp += "Domain=" + siteProtocol + "://" + siteDomain;
@@ -1478,7 +1477,7 @@ namespace DigitalClockWebpart
                             // The element ID here must match the span written above (worldclock +
                             // counter + n). The timeString result also needs the "cell" ID to
                             // apply night colours.
-                            javaScriptWorldClock += "document.getElementById(\"worldclock" + ClockInstanceCounter.ToString() + n.ToString() + "\").innerHTML = timeString(" + offset + ",'worldclock" + ccIndex + "cell');";
+                            javaScriptWorldClock += "document.getElementById(\"worldclock" + ccIndex + "\").innerHTML = timeString(" + offset + ",'worldclock" + ccIndex + "cell');";
                         }
 
 
